@@ -1,0 +1,7 @@
+namespace ProjectOwl
+{
+    public enum CourierState : int
+    {
+        Unknown = 0, Picking, Storaged, GetOnToTrunk, GetOffToTrunk, DeliveryStart, DeliveryComplete
+    }
+}

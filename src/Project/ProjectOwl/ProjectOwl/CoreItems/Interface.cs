@@ -1,0 +1,7 @@
+namespace ProjectOwl
+{
+    public interface IParser
+    {
+        PathItem[] Parse(string content);
+    }
+}

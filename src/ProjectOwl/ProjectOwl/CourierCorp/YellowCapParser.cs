@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ProjectOwl.CourierCorp
+{
+    public class YellowCapParser : IParser
+    {
+        public PathItem[] Parse(string content)
+        {
+            List<PathItem> pathItems = new List<PathItem>();
+
+            string startStr = "<table width=\"550\" border=\"0\" cellpadding=\"0\" cellspacing=\"1\" align=\"center\">";
+
+            int beginIdx = content.IndexOf(startStr);
+
+            if (beginIdx == -1)
+                return null;
+
+            int endIdx = content.IndexOf("</table>", beginIdx);
+
+            if (endIdx == -1)
+                return null;
+
+            string result = content.Substring(beginIdx, endIdx - beginIdx);
+
+            int trBeginIdx = 0;
+            int trEndIdx = 0;
+            bool isFirst = true;
+
+            while (true)
+            {
+                string trBeginTag = "<tr>";
+                trBeginIdx = result.IndexOf(trBeginTag, trEndIdx);
+                if (trBeginIdx == -1)
+                    break;
+
+                trEndIdx = result.IndexOf("</tr>", trBeginIdx);
+                if (trEndIdx == -1)
+                    break;
+
+                if (isFirst)
+                {
+                    isFirst = false;
+                    continue;
+                }
+
+                string item = result.Substring(trBeginIdx + trBeginTag.Length, 
+                    trEndIdx - trBeginIdx - trBeginTag.Length);
+
+                string beginTag1 = "<td height=\"29\" align=\"center\" bgcolor=\"f8f8f8\" class=\"board\">";
+                string beginTag2 = "<td bgcolor=\"f8f8f8\" class=\"board\" style=\"padding-left: 10px;\">";
+                string beginTag3 = "<td align=\"center\" bgcolor=\"f8f8f8\" class=\"board\">";
+                string endTag = "</td>";
+
+                int begin1Idx = item.IndexOf(beginTag1);
+                int end1Idx = item.IndexOf(endTag, begin1Idx);
+                int begin2Idx = item.IndexOf(beginTag2);
+                int end2Idx = item.IndexOf(endTag, begin2Idx);
+                int begin3Idx = item.IndexOf(beginTag3);
+                int end3Idx = item.IndexOf(endTag, begin3Idx);
+
+                string timeBuffer = item.Substring(begin1Idx + beginTag1.Length, 
+                    end1Idx - begin1Idx - beginTag1.Length).Trim();
+                string terminalBuffer = item.Substring(begin3Idx + beginTag3.Length, 
+                    end3Idx - begin3Idx - beginTag3.Length).Trim();
+
+                string stateBuffer = item.Substring(begin2Idx + beginTag2.Length,
+                    end2Idx - begin2Idx - beginTag2.Length).Trim();
+
+                pathItems.Add(new PathItem()
+                {
+                    Terminal = terminalBuffer,
+                    State = CourierStateChanger.StateChange(stateBuffer),
+                    ArrivalTime = DateTime.Parse(timeBuffer)
+                });
+            }
+
+            return pathItems.ToArray();
+        }
+    }
+}
