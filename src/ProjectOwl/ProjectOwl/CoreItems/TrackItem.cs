@@ -35,7 +35,7 @@ namespace ProjectOwl
             set
             {
                 courierCorp = value;
-                PropChanged("CourierCorporationIndex");
+                PropChanged("CourierCorporation");
             }
         }
         [JsonItemble("itemnum")]
