@@ -27,6 +27,7 @@ namespace ProjectOwl
         /// </summary>
         static Tracker()
         {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             courierCorporations = new List<CorporationInformation>();
 
             courierCorporations.Add(
