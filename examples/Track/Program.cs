@@ -33,7 +33,7 @@ namespace Track
                 parsed.Set();
             });
 
-            // a failed request never calls back, so the wait is bounded
+            // a site that doesn't answer holds the request until it times out, so the wait is bounded
             if (!parsed.WaitOne(TimeSpan.FromSeconds(30)))
             {
                 Console.WriteLine("No tracking result came from the courier's site.");

@@ -58,10 +58,14 @@ namespace ProjectOwl.Tests
             Assert.Null(Track(new TrackItem() { CourierCorporation = CourierCorporation.UPS, TrackItemNumber = "1Z999" }));
         }
 
-        [Fact]
-        public void PageWithoutTableGivesOneUnknownItem()
+        [Theory]
+        [InlineData(CourierCorporation.LogenExpress, "900000000000")]
+        // no page for the number: the site answers 404, on an EUC-KR and on a UTF-8 courier
+        [InlineData(CourierCorporation.LogenExpress, "100000000000")]
+        [InlineData(CourierCorporation.Innogis, "100000000000")]
+        public void PageWithoutTableGivesOneUnknownItem(CourierCorporation corp, string number)
         {
-            var item = new TrackItem() { CourierCorporation = CourierCorporation.LogenExpress, TrackItemNumber = "900000000000", LastTrackedCount = 5 };
+            var item = new TrackItem() { CourierCorporation = corp, TrackItemNumber = number, LastTrackedCount = 5 };
 
             var path = Track(item);
 

@@ -181,11 +181,20 @@ namespace ProjectOwl
             hwr.Headers[HttpRequestHeader.ContentEncoding] = "utf-8";
             hwr.BeginGetResponse(ar =>
             {
-                var res = hwr.EndGetResponse(ar) as HttpWebResponse;
-                var sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.UTF8);
+                string content = null;
+                try
+                {
+                    var res = hwr.EndGetResponse(ar) as HttpWebResponse;
+                    var sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.UTF8);
+                    content = sr.ReadToEnd();
+                }
+                catch
+                {
+                    // a failed download hands on no page, which the parser can't read
+                }
 
                 if (downloadComplete != null)
-                    downloadComplete(sr.ReadToEnd());
+                    downloadComplete(content);
             }, null);
 
             return true;
@@ -200,11 +209,20 @@ namespace ProjectOwl
             hwr.Headers[HttpRequestHeader.ContentEncoding] = "utf-8";
             hwr.BeginGetResponse(ar =>
             {
-                var res = hwr.EndGetResponse(ar) as HttpWebResponse;
-                var sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.GetEncoding("euc-kr"));
+                string content = null;
+                try
+                {
+                    var res = hwr.EndGetResponse(ar) as HttpWebResponse;
+                    var sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.GetEncoding("euc-kr"));
+                    content = sr.ReadToEnd();
+                }
+                catch
+                {
+                    // a failed download hands on no page, which the parser can't read
+                }
 
                 if (downloadComplete != null)
-                    downloadComplete(sr.ReadToEnd());
+                    downloadComplete(content);
             }, null);
 
             return true;
