@@ -77,21 +77,21 @@ namespace ProjectOwl.CourierCorp
                 if (endIndex4 == -1) break;
 
                 string timeBuffer = item.Substring(beginIndex1 + beginTagStr1.Length, endIndex1 - beginIndex1 - beginTagStr1.Length);
-                string terminalBuffer = item.Substring(beginIndex2 + beginTagStr2.Length, endIndex2 - beginIndex2 - beginTagStr2.Length);
+                string timeOfDayBuffer = item.Substring(beginIndex2 + beginTagStr2.Length, endIndex2 - beginIndex2 - beginTagStr2.Length);
 
                 timeBuffer = timeBuffer.Replace("rowspan=\"2\" class=\"bb\"><b>", "");
-                terminalBuffer = terminalBuffer.Replace("rowspan=\"2\" class=\"bb\"><b>", "");
+                timeOfDayBuffer = timeOfDayBuffer.Replace("rowspan=\"2\" class=\"bb\"><b>", "");
                 timeBuffer = timeBuffer.Replace("</b>", "");
-                terminalBuffer = terminalBuffer.Replace("</b>", "");
+                timeOfDayBuffer = timeOfDayBuffer.Replace("</b>", "");
 
-                timeBuffer = timeBuffer.Trim() + " " + terminalBuffer.Trim();
-                string terminalBuffer2 = item.Substring(beginIndex3 + beginTagStr3.Length, endIndex3 - beginIndex3 - beginTagStr3.Length).Trim();
+                timeBuffer = timeBuffer.Trim() + " " + timeOfDayBuffer.Trim();
+                string terminalBuffer = item.Substring(beginIndex3 + beginTagStr3.Length, endIndex3 - beginIndex3 - beginTagStr3.Length).Trim();
                 string stateBuffer = item.Substring(beginIndex4 + beginTagStr4.Length, endIndex4 - beginIndex4 - beginTagStr4.Length)
                         .Trim().Replace("<strong>", "").Replace("</strong>", "");
 
                 pathItems.Add(new PathItem()
                     {
-                        Terminal = terminalBuffer2,
+                        Terminal = terminalBuffer,
                         State = CourierStateChanger.StateChange(stateBuffer),
                         ArrivalTime = DateTime.Parse(timeBuffer.Replace(">",""))
                     });
