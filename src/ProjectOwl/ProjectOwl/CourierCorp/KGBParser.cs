@@ -48,18 +48,18 @@ namespace ProjectOwl.CourierCorp
 
                 string endTag = "</td>";
 
-                int begin1Idx = item.IndexOf(beginTag2);
-                int end1Idx = item.IndexOf(endTag, begin1Idx);
-                int begin2Idx = item.IndexOf(beginTag1);
+                int begin2Idx = item.IndexOf(beginTag2);
                 int end2Idx = item.IndexOf(endTag, begin2Idx);
+                int begin1Idx = item.IndexOf(beginTag1);
+                int end1Idx = item.IndexOf(endTag, begin1Idx);
                 int begin3Idx = item.IndexOf(beginTag3);
                 int end3Idx = item.IndexOf(endTag, begin3Idx);
 
-                string timeBuffer = item.Substring(begin2Idx + beginTag1.Length,
-                    end2Idx - begin2Idx - beginTag1.Length).Trim();
+                string timeBuffer = item.Substring(begin1Idx + beginTag1.Length,
+                    end1Idx - begin1Idx - beginTag1.Length).Trim();
 
-                string terminalBuffer = item.Substring(begin1Idx + beginTag2.Length, 
-                    end1Idx - begin1Idx - beginTag2.Length).Trim();
+                string terminalBuffer = item.Substring(begin2Idx + beginTag2.Length, 
+                    end2Idx - begin2Idx - beginTag2.Length).Trim();
 
                 string stateBuffer = item.Substring(begin3Idx + beginTag3.Length, 
                     end3Idx - begin3Idx - beginTag3.Length).Trim().Replace("<br>", "\n");
