@@ -184,7 +184,7 @@ namespace ProjectOwl
                 string content = null;
                 try
                 {
-                    var res = hwr.EndGetResponse(ar) as HttpWebResponse;
+                    var res = hwr.EndGetResponse(ar);
                     var sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.UTF8);
                     content = sr.ReadToEnd();
                 }
@@ -212,7 +212,7 @@ namespace ProjectOwl
                 string content = null;
                 try
                 {
-                    var res = hwr.EndGetResponse(ar) as HttpWebResponse;
+                    var res = hwr.EndGetResponse(ar);
                     var sr = new StreamReader(res.GetResponseStream(), System.Text.Encoding.GetEncoding("euc-kr"));
                     content = sr.ReadToEnd();
                 }
@@ -242,8 +242,7 @@ namespace ProjectOwl
             {
                 try
                 {
-                    Type t = corp.ParserType;
-                    IParser parser = Activator.CreateInstance(t) as IParser;
+                    IParser parser = Activator.CreateInstance(corp.ParserType) as IParser;
                     PathItem[] items = parser.Parse(content);
                     trackingItem.LastTrackedCount = items.Length;
 
